@@ -1,0 +1,9 @@
+namespace valrilix
+{
+    /// <summary>
+    /// The property filter held by CNavisworksConfig.PropertyFilter; no member of it is used yet.
+    /// </summary>
+    class CNavisworksPropertyFilter
+    {
+    }
+}
