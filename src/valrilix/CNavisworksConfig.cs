@@ -158,10 +158,9 @@ namespace valrilix
                 CSynString name = new CSynString("NavisworksBreakLastGroup3DObject");
                 return CSyn3DImporterInterface.GetBoolConfig(name, true);
             }
-            // Unlike most setters here this one does not call init(), so writing it before any
-            // other option has been touched relies on init() having already run.
             set
             {
+                init();
                 CSynString name = new CSynString("NavisworksBreakLastGroup3DObject");
                 CSyn3DImporterInterface.SetBoolConfig(name, value);
             }
@@ -211,10 +210,9 @@ namespace valrilix
                 CSynString name = new CSynString("NavisworksGenerateUIDs");
                 return CSyn3DImporterInterface.GetBoolConfig(name, false);
             }
-            // Like BreakLastGroup3DObject, this setter skips init() and depends on an earlier
-            // access having initialized the config group.
             set
             {
+                init();
                 CSynString name = new CSynString("NavisworksGenerateUIDs");
                 CSyn3DImporterInterface.SetBoolConfig(name, value);
             }

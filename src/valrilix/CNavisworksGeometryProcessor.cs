@@ -116,8 +116,8 @@ namespace valrilix
                 bool vertex_color = false;
 
                 // Only these exact flag combinations enable normals or colour; texture coordinates
-                // are never exported, and any other combination, such as colour with texture
-                // coordinates, falls to default and yields plain triangles.
+                // are never exported, and any other combination falls to default and yields plain
+                // triangles.
                 switch (VertexPropertiesToProcess)
                 {
                     case Autodesk.Navisworks.Api.Interop.ComApi.nwEVertexProperty.eNORMAL:
@@ -126,6 +126,12 @@ namespace valrilix
                         }
                         break;
                     case Autodesk.Navisworks.Api.Interop.ComApi.nwEVertexProperty.eCOLOR:
+                        {
+                            vertex_color = true;
+                        }
+                        break;
+                    // Texture coordinates are dropped, so this behaves like colour only.
+                    case Autodesk.Navisworks.Api.Interop.ComApi.nwEVertexProperty.eCOLOR | Autodesk.Navisworks.Api.Interop.ComApi.nwEVertexProperty.eTEX_COORD:
                         {
                             vertex_color = true;
                         }

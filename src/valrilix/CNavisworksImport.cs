@@ -1050,7 +1050,7 @@ namespace valrilix
                 AddExceptionMessageToLog(e.ToString());
             }
 
-            return true;
+            return geometryAdded;
         }
 
         /// <summary>
@@ -1922,6 +1922,7 @@ namespace valrilix
                 if (created_task == null) return false;
 
                 OpenTask(created_task, new CSynString(getTaskUID(task)));
+                tasksCreated = true;
 
                 try
                 {
@@ -2063,7 +2064,7 @@ namespace valrilix
                     }
                     else if (haveSynActualTimePair)
                     {
-                        garsato_task.setActualStartTime(synPlannedStart);
+                        garsato_task.setActualStartTime(synActualStart);
                         garsato_task.setActualFinishTime(synActualEnd);
                         garsato_task.setProgressType(CSynProgressType.PROGRESS_OVERRIDE);
                         if (progressPercent != null)
