@@ -38,6 +38,7 @@ namespace valrilix.Tests
             string file = Path.GetTempFileName();
             File.WriteAllText(file, root + body + "</document>");
             Application.ActiveDocument = Document.Open(file);
+            File.Delete(file);
         }
 
         /// <summary>
@@ -48,7 +49,10 @@ namespace valrilix.Tests
             string file = Path.Combine(Path.GetTempPath(), Guid.NewGuid() + ".sp");
             int result = new CGarsatoPluginExport().Execute(file);
             Assert.Equal(result == 0, File.Exists(file));
-            return result == 0 ? XElement.Load(file) : null;
+            if (result != 0) return null;
+            XElement project = XElement.Load(file);
+            File.Delete(file);
+            return project;
         }
 
         internal static XElement Entity(XElement project, string name)
