@@ -86,7 +86,7 @@ namespace valrilix.Tests
         const string Tri = "<geometry><tri v=\"0 0 0 1 0 0 1 1 0\"/></geometry>";
 
         [Fact]
-        public void WireframeAndHiddenItemsOnlyWhenAsked()
+        public void WireframeHiddenItemsAndResourcesOnlyWhenAsked()
         {
             Open("<model name=\"M\"><item name=\"Shown\">" + Tri + "</item><item name=\"Hidden\" hidden=\"true\">" + Tri + "</item>" +
                 "<item name=\"Lines\"><geometry><line v=\"0 0 0 0 0 2\"/></geometry></item></model>");
@@ -95,9 +95,11 @@ namespace valrilix.Tests
             Assert.NotNull(Entity(project, "Shown"));
             Assert.Null(Entity(project, "Hidden"));
             Assert.Empty(project.Descendants("line"));
+            Assert.Empty(project.Elements("resource"));
 
-            SetOptions(hidden: true, wireframe: true);
+            SetOptions(hidden: true, wireframe: true, resources: true);
             project = Export();
+            Assert.Equal(new[] { "Shown", "Hidden", "Lines" }, project.Elements("resource").Select(r => (string)r.Attribute("name")));
             Assert.NotNull(Entity(project, "Hidden").Element("soup"));
             Assert.Equal("0 0 2", (string)Entity(project, "Lines").Descendants("line").Single().Attribute("b"));
         }
