@@ -41,11 +41,6 @@ namespace Autodesk.Navisworks.Api
         public double Y { get; private set; }
 
         public double Z { get; private set; }
-
-        public override string ToString()
-        {
-            return FormattableString.Invariant($"({X}, {Y}, {Z})");
-        }
     }
 
     /// <summary>

@@ -9,7 +9,6 @@ namespace Autodesk.Navisworks.Api.Plugins
     /// </summary>
     public enum AddInLocation
     {
-        None,
         AddIn,
     }
 
@@ -18,7 +17,6 @@ namespace Autodesk.Navisworks.Api.Plugins
     /// </summary>
     public enum CallCanExecute
     {
-        Always,
         DocumentNotClear,
     }
 
