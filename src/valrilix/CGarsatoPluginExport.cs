@@ -54,6 +54,10 @@ namespace valrilix
 
             // The outcome goes to the console on a command-line run, else to a message box.
             log.Insert(0, (saved ? "Exported to " : "Export failed: ") + fileName);
+            if (import.UIDPropertiesGenerated)
+            {
+                log.Add("New Garsato UIDs were written into the document: save the document to keep them.");
+            }
             string message = string.Join(Environment.NewLine, log);
             if (fromCommandLine)
             {
