@@ -284,17 +284,25 @@ namespace valrilix.Tests
 
             // The outcome, written to the console on a command-line run, tells when new UIDs must be saved.
             TextWriter console = Console.Out;
-            StringWriter outcome = new StringWriter();
-            Console.SetOut(outcome);
-            SetOptions(uids: true);
-            string uid = (string)Entity(Export(), "A").Attribute("uid");
+            StringWriter first = new StringWriter(), second = new StringWriter();
+            string uid;
+            XElement again;
+            try
+            {
+                Console.SetOut(first);
+                SetOptions(uids: true);
+                uid = (string)Entity(Export(), "A").Attribute("uid");
+                Console.SetOut(second);
+                SetOptions();
+                again = Entity(Export(), "A");
+            }
+            finally
+            {
+                Console.SetOut(console);
+            }
             Assert.True(Guid.TryParse(uid, out Guid parsed));
-            Assert.Contains("save the document to keep them", outcome.ToString());
-            outcome.GetStringBuilder().Clear();
-            SetOptions();
-            XElement again = Entity(Export(), "A");
-            Console.SetOut(console);
-            Assert.DoesNotContain("save the document", outcome.ToString());
+            Assert.Contains("save the document to keep them", first.ToString());
+            Assert.DoesNotContain("save the document", second.ToString());
             Assert.Equal(uid, (string)again.Attribute("uid"));
             Assert.Contains(again.Elements("field"), f => (string)f.Attribute("name") == "Garsato.GarsatoID" && (string)f.Attribute("value") == uid);
         }
