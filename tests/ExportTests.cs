@@ -1,4 +1,5 @@
 using System;
+using System.Collections;
 using System.IO;
 using System.Linq;
 using System.Xml.Linq;
@@ -81,6 +82,11 @@ namespace valrilix.Tests
             Assert.Empty(project.Descendants("polyline"));
             Assert.Empty(project.Descendants("filter"));
             Assert.Empty(project.Descendants("task"));
+
+            // An importer made without a progress object reports none and still writes the file.
+            string file = Path.GetTempFileName();
+            Assert.True(new CNavisworksImport().SaveSPFile(file));
+            File.Delete(file);
         }
 
         const string Tri = "<geometry><tri v=\"0 0 0 1 0 0 1 1 0\"/></geometry>";
@@ -122,6 +128,17 @@ namespace valrilix.Tests
             Assert.NotNull(triangle("Both").Attribute("n3"));
             Assert.Null(triangle("Plain").Attribute("n1"));
             Assert.Null(triangle("Plain").Attribute("color"));
+
+            // A fragment of an item at another depth is not this item's geometry. The COM types are
+            // the add-in's own, hidden from other assemblies, so they are reached by reflection.
+            ModelItem model = Application.ActiveDocument.Models.First().RootItem;
+            Func<ModelItem, object> path = item => typeof(CNavisworksImport).Assembly.GetType("Autodesk.Navisworks.Api.ComApi.ComApiBridge")
+                .GetMethod("ToInwOaPath").Invoke(null, new object[] { item });
+            object child = path(model.Children.First());
+            object fragment = ((IEnumerable)child.GetType().GetMethod("Fragments").Invoke(child, null)).Cast<object>().Single();
+            CNavisworksImport import = new CNavisworksImport();
+            import.OpenEntity(new CSynString("M"), new CSynString(""));
+            Assert.False((bool)typeof(CNavisworksImport).GetMethod("processFragment").Invoke(import, new[] { path(model), fragment }));
         }
 
         [Fact]

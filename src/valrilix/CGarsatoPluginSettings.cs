@@ -25,10 +25,12 @@ namespace valrilix
             // The main window is passed as owner so that CenterParent has a parent to centre on
             // and the dialog stays modal over the viewer.
             IWin32Window win = Autodesk.Navisworks.Api.Application.Gui.MainWindow;
-            ExportSettingsForm formSettings = new ExportSettingsForm { StartPosition = FormStartPosition.CenterParent };
-            // ShowDialog blocks until the form closes; the form is not disposed here, so its
-            // result is ignored and nothing is read back from it.
-            formSettings.ShowDialog(win);
+            using (ExportSettingsForm formSettings = new ExportSettingsForm { StartPosition = FormStartPosition.CenterParent })
+            {
+                // ShowDialog blocks until the form closes; each option is stored as it changes, so
+                // its result is ignored and nothing is read back from it.
+                formSettings.ShowDialog(win);
+            }
 
             // Zero is returned whatever the dialog result, so the command always reports success
             // to the host.

@@ -119,11 +119,11 @@ namespace valrilix
             if (GetProcess3DSets())
             {
                 // converting Selection Sets into 3D Filters
-                m_progress.BeginOperation(CNaviswroksImportProgress.CNavisWorksImportOperation.IMPORT_OPERATION_PROCESS_SELECTION_SETS);
+                m_progress?.BeginOperation(CNaviswroksImportProgress.CNavisWorksImportOperation.IMPORT_OPERATION_PROCESS_SELECTION_SETS);
 
                 processSelectionSets(doc);
 
-                m_progress.EndOperation();
+                m_progress?.EndOperation();
             }
 
             // Assignments are collected before geometry, because processItem prunes
@@ -131,50 +131,50 @@ namespace valrilix
             if (GetProcessTasks())
             {
                 // getting assignees for tasks
-                m_progress.BeginOperation(CNaviswroksImportProgress.CNavisWorksImportOperation.IMPORT_OPERATION_PREPROCESS_RESOURCE_ASSIGNEDMENTS);
+                m_progress?.BeginOperation(CNaviswroksImportProgress.CNavisWorksImportOperation.IMPORT_OPERATION_PREPROCESS_RESOURCE_ASSIGNEDMENTS);
 
                 processAssignments(doc);
 
-                m_progress.EndOperation();
+                m_progress?.EndOperation();
             }
 
             // calculate size of document
-            m_progress.BeginOperation(CNaviswroksImportProgress.CNavisWorksImportOperation.IMPORT_OPERATION_PREPROCESS_GEOMETRY);
+            m_progress?.BeginOperation(CNaviswroksImportProgress.CNavisWorksImportOperation.IMPORT_OPERATION_PREPROCESS_GEOMETRY);
 
             // enumerateItems both counts geometry items for progress and fills
             // m_garsatonizableNodes. Both are needed by processDocument, so it must run first.
             enumerateItems(doc);
 
-            m_progress.EndOperation();
+            m_progress?.EndOperation();
 
-            m_progress.BeginOperation(CNaviswroksImportProgress.CNavisWorksImportOperation.IMPORT_OPERATION_CONVERT_GEOMETRY);
+            m_progress?.BeginOperation(CNaviswroksImportProgress.CNavisWorksImportOperation.IMPORT_OPERATION_CONVERT_GEOMETRY);
 
             importSuccessful |= processDocument(doc);
 
-            m_progress.EndOperation();
+            m_progress?.EndOperation();
 
             // Resources need the entity map from processDocument, and tasks (below) need
             // m_itemToGarsatoResourceMap from here, so this order must be kept.
             if (importSuccessful && GetProcessTasks() && m_assignedItems.Count > 0)
             {
                 // converting Resources from collected assignments
-                m_progress.BeginOperation(CNaviswroksImportProgress.CNavisWorksImportOperation.IMPORT_OPERATION_PROCESS_RESOURCES);
+                m_progress?.BeginOperation(CNaviswroksImportProgress.CNavisWorksImportOperation.IMPORT_OPERATION_PROCESS_RESOURCES);
 
                 processResources(doc);
 
-                m_progress.EndOperation();
+                m_progress?.EndOperation();
             }
 
             if (GetProcessTasks())
             {
                 // converting Timeliner Tasks
-                m_progress.BeginOperation(CNaviswroksImportProgress.CNavisWorksImportOperation.IMPORT_OPERATION_PROCESS_TASKS);
+                m_progress?.BeginOperation(CNaviswroksImportProgress.CNavisWorksImportOperation.IMPORT_OPERATION_PROCESS_TASKS);
 
                 // Import success is the OR of "geometry added" and "tasks created". The file is
                 // written if either of them produced something.
                 importSuccessful |= processTasks(doc);
 
-                m_progress.EndOperation();
+                m_progress?.EndOperation();
             }
 
             // clean up auxiliary structures
@@ -189,11 +189,11 @@ namespace valrilix
 
             if (importSuccessful)
             {
-                m_progress.BeginOperation(CNaviswroksImportProgress.CNavisWorksImportOperation.IMPORT_OPERATION_WRITE_SP);
+                m_progress?.BeginOperation(CNaviswroksImportProgress.CNavisWorksImportOperation.IMPORT_OPERATION_WRITE_SP);
 
                 importSuccessful = WriteSPFile(new CSynString(m_fileName));
 
-                m_progress.EndOperation();
+                m_progress?.EndOperation();
             }
 
             return importSuccessful;
@@ -1374,6 +1374,10 @@ namespace valrilix
                             break;
                         }
                     }
+                }
+                else
+                {
+                    isMatchingFragment = false;
                 }
             }
             catch (Exception e)

@@ -123,9 +123,10 @@ namespace valrilix
 
         private void openPropertyFilterDialogButton_Click(object sender, EventArgs e)
         {
-            var form = new PropertyFilterForm {StartPosition = FormStartPosition.CenterParent};
-
-            form.ShowDialog(this);
+            using (var form = new PropertyFilterForm {StartPosition = FormStartPosition.CenterParent})
+            {
+                form.ShowDialog(this);
+            }
         }
 
         /// <summary>
@@ -152,9 +153,10 @@ namespace valrilix
 
         private void aboutButton_Click(object sender, EventArgs e)
         {
-            var form = new AboutBox {StartPosition = FormStartPosition.CenterParent};
-
-            form.ShowDialog(this);
+            using (var form = new AboutBox {StartPosition = FormStartPosition.CenterParent})
+            {
+                form.ShowDialog(this);
+            }
         }
 
         /// <summary>
