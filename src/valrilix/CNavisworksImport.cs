@@ -494,8 +494,6 @@ namespace valrilix
                 {
                     Autodesk.Navisworks.Api.Timeliner.SimulationStatus endStatus = simulationType.EndStatus;
                     Autodesk.Navisworks.Api.Timeliner.SimulationStatus startStatus = simulationType.StartStatus;
-                    Autodesk.Navisworks.Api.Timeliner.SimulationStatus overrunStatus = simulationType.OverrunStatus;
-                    Autodesk.Navisworks.Api.Timeliner.SimulationStatus underrunStatus = simulationType.UnderrunStatus;
                     Autodesk.Navisworks.Api.Timeliner.SimulationStatus simStartStatus = simulationType.SimulationStartStatus;
 
                     CSynUseProfile useProfile = new CSynUseProfile();
@@ -789,24 +787,6 @@ namespace valrilix
 
             try
             {
-                String guid                         = model.Guid.ToString();
-                String filename                     = model.FileName;
-                String src_filename                 = model.SourceFileName;
-                Autodesk.Navisworks.Api.ModelTransform transform = model.Transform;
-                bool isReflected                    = model.IsTransformReflected;
-                Autodesk.Navisworks.Api.Units units = model.Units;
-                String src_guid                     = model.SourceGuid.ToString();
-                var upVector                        = model.UpVector;
-                var rightVector                     = model.RightVector;
-                var frontVector                     = model.FrontVector;
-                var northVector                     = model.NorthVector;
-                bool hasFront                       = model.HasFrontVector;
-                bool hasNorth                       = model.HasNorthVector;
-                bool hasRight                       = model.HasRightVector;
-                bool hasUp                          = model.HasUpVector;
-                var creator                         = model.Creator;
-                Autodesk.Navisworks.Api.PublishProperties publishProperties = model.PublishProperties;
-
                 // Each model is wrapped in an unnamed entity, so its items nest under it.
                 OpenEntity();
 
@@ -1112,7 +1092,6 @@ namespace valrilix
 
             string displayName = item.DisplayName;
             string className = item.ClassDisplayName;
-            string instanceGuid = item.InstanceGuid.ToString();
 
             if (displayName.Length > 0) return displayName;
             return className;
@@ -1281,7 +1260,6 @@ namespace valrilix
 
                 // temporary structures
                 Autodesk.Navisworks.Api.Color clr = geom.ActiveColor;
-                Autodesk.Navisworks.Api.Color permanent_clr = geom.PermanentColor;
                 if (clr != null)
                 {
                     double r = clr.R;
@@ -1357,8 +1335,6 @@ namespace valrilix
             {
                 System.Array fragment_path = (System.Array)fragment.path.ArrayData;   
                 System.Array item_path = (System.Array)item.ArrayData;
-
-                System.Type path_type = fragment_path.GetType();
 
                 if (fragment_path.GetLength(0) == item_path.GetLength(0) &&
                     fragment_path.GetLowerBound(0) == item_path.GetLowerBound(0) &&
@@ -1473,7 +1449,6 @@ namespace valrilix
 
         public void processProperty(Autodesk.Navisworks.Api.DataProperty property, string categoryName, Autodesk.Navisworks.Api.Units units)
         {
-            string propertyName = property.Name;
             string propertyDisplayName = property.DisplayName;
             Autodesk.Navisworks.Api.VariantData propertyValue = property.Value;
 
@@ -1981,23 +1956,15 @@ namespace valrilix
                 CSynID useProfileID;
                 bool useProfileSuccess      = processSimulationType(timeliner, simulationType, out useProfileID);
                 string name                 = task.DisplayName;
-                string displayID            = task.DisplayId;
-                string garsatonizationID    = task.GarsatonizationId;
-                bool isPlannedEnabled       = task.IsPlannedEnabled;
                 DateTime? plannedStartDate  = task.PlannedStartDate;
                 DateTime? plannedEndDate    = task.PlannedEndDate;
-                double? plannedDuration     = task.PlannedDuration;
-                bool isActualEnabled        = task.IsActualEnabled;
                 DateTime? actualStartDate   = task.ActualStartDate;
                 DateTime? actualEndDate     = task.ActualEndDate;
-                double? actualDuration      = task.ActualDuration;
                 double? progressPercent     = task.ProgressPercent;
                 double? equipmentCost       = task.EquipmentCost;
                 double? laborCost           = task.LaborCost;
                 double? materialCost        = task.MaterialCost;
                 double? subcontractorCost   = task.SubcontractorCost;
-                bool isTotalCostComplete    = task.IsTotalCostComplete;
-                double? totalCost           = task.TotalCost;
                 bool isGroupTask            = task.Children.Count > 0;
 
                 // creating task

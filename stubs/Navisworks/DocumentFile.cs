@@ -48,17 +48,7 @@ namespace Autodesk.Navisworks.Api
         {
             Model model = new Model
             {
-                Guid = ReadGuid(element, "guid"),
-                FileName = Text(element, "file"),
-                SourceFileName = Text(element, "source"),
-                SourceGuid = ReadGuid(element, "source-guid"),
-                IsTransformReflected = Text(element, "reflected") == "true",
                 Units = ReadUnits(element),
-                UpVector = ToUnit(ReadVector(element, "up")),
-                RightVector = ToUnit(ReadVector(element, "right")),
-                FrontVector = ToUnit(ReadVector(element, "front")),
-                NorthVector = ToUnit(ReadVector(element, "north")),
-                Creator = Text(element, "creator"),
                 RootItem = ReadItem(element),
             };
             return model;
@@ -70,7 +60,6 @@ namespace Autodesk.Navisworks.Api
             {
                 DisplayName = Text(element, "name"),
                 ClassDisplayName = Text(element, "class"),
-                InstanceGuid = ReadGuid(element, "guid"),
                 IsHidden = Text(element, "hidden") == "true",
             };
             foreach (XElement category in element.Elements("category"))
@@ -138,7 +127,6 @@ namespace Autodesk.Navisworks.Api
                 ActiveColor = ReadColor(element, "color"),
                 ActiveTransparency = Number(Text(element, "transparency", "0")),
             };
-            geometry.PermanentColor = ReadColor(element, "permanent") ?? geometry.ActiveColor;
             if (element.Attribute("matrix") != null)
             {
                 geometry.LocalToWorld = Numbers(Text(element, "matrix"), 16);
@@ -267,8 +255,6 @@ namespace Autodesk.Navisworks.Api
                     SimulationStartStatus = ReadStatus(type, "simulation-start"),
                     StartStatus = ReadStatus(type, "start"),
                     EndStatus = ReadStatus(type, "end"),
-                    OverrunStatus = ReadStatus(type, "overrun"),
-                    UnderrunStatus = ReadStatus(type, "underrun"),
                 });
             }
             foreach (XElement task in element.Elements("task"))
@@ -282,7 +268,6 @@ namespace Autodesk.Navisworks.Api
             TimelinerTask task = new TimelinerTask
             {
                 DisplayName = Text(element, "name"),
-                DisplayId = Text(element, "id"),
                 GarsatonizationId = Text(element, "uid"),
                 SimulationTaskTypeName = Text(element, "type"),
                 PlannedStartDate = ReadOptionalDate(element, "planned-start"),
@@ -340,11 +325,6 @@ namespace Autodesk.Navisworks.Api
             return ParseEnum<Units>(Text(element, "units", "Meters"));
         }
 
-        private static Guid ReadGuid(XElement element, string name)
-        {
-            return element.Attribute(name) == null ? Guid.Empty : Guid.Parse(Text(element, name));
-        }
-
         private static double Number(string text)
         {
             return double.Parse(text, CultureInfo.InvariantCulture);
@@ -380,11 +360,6 @@ namespace Autodesk.Navisworks.Api
             if (element.Attribute(name) == null) return null;
             double[] v = Numbers(Text(element, name), 3);
             return new Vector3D(v[0], v[1], v[2]);
-        }
-
-        private static UnitVector3D ToUnit(Vector3D vector)
-        {
-            return vector == null ? null : new UnitVector3D(vector);
         }
 
         private static Color ReadColor(XElement element, string name)

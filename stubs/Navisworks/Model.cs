@@ -5,57 +5,11 @@ using System.Collections.Generic;
 namespace Autodesk.Navisworks.Api
 {
     /// <summary>
-    /// The transform that places a model in the document; the stand-in keeps every model in place.
-    /// </summary>
-    public class ModelTransform
-    {
-    }
-
-    /// <summary>
-    /// The publishing details of a model; the stand-in keeps none.
-    /// </summary>
-    public class PublishProperties
-    {
-    }
-
-    /// <summary>
-    /// One loaded file: its source, units, axes and the root of its item tree.
+    /// One loaded file: its units and the root of its item tree.
     /// </summary>
     public class Model
     {
-        public Guid Guid { get; set; }
-
-        public string FileName { get; set; } = "";
-
-        public string SourceFileName { get; set; } = "";
-
-        public Guid SourceGuid { get; set; }
-
-        public ModelTransform Transform { get; set; } = new ModelTransform();
-
-        public bool IsTransformReflected { get; set; }
-
         public Units Units { get; set; } = Units.Meters;
-
-        public UnitVector3D UpVector { get; set; }
-
-        public UnitVector3D RightVector { get; set; }
-
-        public UnitVector3D FrontVector { get; set; }
-
-        public UnitVector3D NorthVector { get; set; }
-
-        public bool HasUpVector { get { return UpVector != null; } }
-
-        public bool HasRightVector { get { return RightVector != null; } }
-
-        public bool HasFrontVector { get { return FrontVector != null; } }
-
-        public bool HasNorthVector { get { return NorthVector != null; } }
-
-        public string Creator { get; set; } = "";
-
-        public PublishProperties PublishProperties { get; set; } = new PublishProperties();
 
         public ModelItem RootItem { get; set; }
     }
@@ -75,8 +29,6 @@ namespace Autodesk.Navisworks.Api
         public string DisplayName { get; set; } = "";
 
         public string ClassDisplayName { get; set; } = "";
-
-        public Guid InstanceGuid { get; set; }
 
         public bool IsHidden { get; set; }
 
@@ -159,8 +111,6 @@ namespace Autodesk.Navisworks.Api
     public class ModelGeometry
     {
         public Color ActiveColor { get; set; }
-
-        public Color PermanentColor { get; set; }
 
         /// <summary>
         /// From 0 (opaque) to 1.

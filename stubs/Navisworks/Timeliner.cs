@@ -60,10 +60,6 @@ namespace Autodesk.Navisworks.Api.Timeliner
         public SimulationStatus StartStatus { get; set; } = new SimulationStatus();
 
         public SimulationStatus EndStatus { get; set; } = new SimulationStatus();
-
-        public SimulationStatus OverrunStatus { get; set; } = new SimulationStatus();
-
-        public SimulationStatus UnderrunStatus { get; set; } = new SimulationStatus();
     }
 
     /// <summary>
@@ -96,13 +92,10 @@ namespace Autodesk.Navisworks.Api.Timeliner
     }
 
     /// <summary>
-    /// A task of the schedule; its children are its sub-tasks. Durations are in days from the
-    /// dates; the total cost is the sum of the costs given.
+    /// A task of the schedule; its children are its sub-tasks.
     /// </summary>
     public class TimelinerTask : GroupItem
     {
-        public string DisplayId { get; set; } = "";
-
         public string GarsatonizationId { get; set; } = "";
 
         public string SimulationTaskTypeName { get; set; } = "";
@@ -111,17 +104,9 @@ namespace Autodesk.Navisworks.Api.Timeliner
 
         public DateTime? PlannedEndDate { get; set; }
 
-        public bool IsPlannedEnabled { get { return PlannedStartDate != null && PlannedEndDate != null; } }
-
-        public double? PlannedDuration { get { return Days(PlannedStartDate, PlannedEndDate); } }
-
         public DateTime? ActualStartDate { get; set; }
 
         public DateTime? ActualEndDate { get; set; }
-
-        public bool IsActualEnabled { get { return ActualStartDate != null && ActualEndDate != null; } }
-
-        public double? ActualDuration { get { return Days(ActualStartDate, ActualEndDate); } }
 
         public double? ProgressPercent { get; set; }
 
@@ -133,27 +118,7 @@ namespace Autodesk.Navisworks.Api.Timeliner
 
         public double? SubcontractorCost { get; set; }
 
-        public bool IsTotalCostComplete
-        {
-            get { return EquipmentCost != null && LaborCost != null && MaterialCost != null && SubcontractorCost != null; }
-        }
-
-        public double? TotalCost
-        {
-            get
-            {
-                if (EquipmentCost == null && LaborCost == null && MaterialCost == null && SubcontractorCost == null) return null;
-                return (EquipmentCost ?? 0) + (LaborCost ?? 0) + (MaterialCost ?? 0) + (SubcontractorCost ?? 0);
-            }
-        }
-
         public TimelinerSelection Selection { get; set; } = new TimelinerSelection();
-
-        private static double? Days(DateTime? start, DateTime? end)
-        {
-            if (start == null || end == null) return null;
-            return (end.Value - start.Value).TotalDays;
-        }
     }
 
     /// <summary>
