@@ -17,7 +17,7 @@ namespace valrilix
         bool m_optGenerateUIDs;                             // R3.1: if true, generates UIDs for entities which haven't them
 
         public bool UIDPropertiesGenerated { get; private set; }    // This flag tells whether any Garsato UID property has been generated or not
-        private CNaviswroksImportProgress           m_progress; // used to report import progrogress
+        private CNaviswroksImportProgress           m_progress; // used to report import progress
         private int                                 m_num_items_to_process;
         private int                                 m_num_items_processed;
         private List<string>                        m_log;
@@ -29,7 +29,7 @@ namespace valrilix
         private Dictionary<Autodesk.Navisworks.Api.ModelItem, CSynID>                       m_itemToGarsatoEntityMap;           // used to map model items to garsato entities
         private Dictionary<Autodesk.Navisworks.Api.ModelItem, CSynID>                       m_itemToGarsatoResourceMap;         // used to map model items to garsato resources
         private Dictionary<string, CSynID>                                                  m_simulationTypeToUseProfileMap;    // used to map simulation types to use profiles
-        private CSynID                                                                      m_assignedResousourcesFilterID;     // ID of 3D filter for assigned resources
+        private CSynID                                                                      m_assignedResourcesFilterID;     // ID of 3D filter for assigned resources
 
         public CNavisworksImport(CNaviswroksImportProgress progress = null, List<string> log = null) : base(false, true)
         {
@@ -109,7 +109,7 @@ namespace valrilix
             m_itemToGarsatoEntityMap    = new Dictionary<Autodesk.Navisworks.Api.ModelItem, CSynID>();
             m_itemToGarsatoResourceMap  = new Dictionary<Autodesk.Navisworks.Api.ModelItem, CSynID>();
             m_simulationTypeToUseProfileMap = new Dictionary<string, CSynID>();
-            m_assignedResousourcesFilterID  = new CSynID();
+            m_assignedResourcesFilterID  = new CSynID();
 
             // init flags
             UIDPropertiesGenerated = false;
@@ -185,7 +185,7 @@ namespace valrilix
             m_itemToGarsatoEntityMap            = null;
             m_itemToGarsatoResourceMap          = null;
             m_simulationTypeToUseProfileMap     = null;
-            m_assignedResousourcesFilterID      = null;
+            m_assignedResourcesFilterID      = null;
 
             if (importSuccessful)
             {
@@ -379,8 +379,7 @@ namespace valrilix
             {
                 if (task.IsGroup)
                 {
-                    Autodesk.Navisworks.Api.GroupItem group_task = task as Autodesk.Navisworks.Api.GroupItem;
-                    foreach (Autodesk.Navisworks.Api.SavedItem child_task in group_task.Children)
+                    foreach (Autodesk.Navisworks.Api.SavedItem child_task in task.Children)
                     {
                         if (child_task is Autodesk.Navisworks.Api.Timeliner.TimelinerTask)
                         {
@@ -658,8 +657,8 @@ namespace valrilix
                 int models_processed = 0;
                 foreach (Autodesk.Navisworks.Api.Model model in document.Models)
                 {
-                    bool garsatomizable = false;
-                    enumerateItems(model.RootItem, out garsatomizable);
+                    bool garsatonizable = false;
+                    enumerateItems(model.RootItem, out garsatonizable);
 
                     if (m_progress != null)
                     {
@@ -830,22 +829,22 @@ namespace valrilix
                     matrixArray[0]   = (float)x_axis.getX();
                     matrixArray[1]   = (float)x_axis.getY();
                     matrixArray[2]   = (float)x_axis.getZ();
-                    matrixArray[3]   = (float)0.0f;
+                    matrixArray[3]   = 0.0f;
     
                     matrixArray[4]   = (float)y_axis.getX();
                     matrixArray[5]   = (float)y_axis.getY();
                     matrixArray[6]   = (float)y_axis.getZ();
-                    matrixArray[7]   = (float)0.0f;
+                    matrixArray[7]   = 0.0f;
 
                     matrixArray[8]   = (float)z_axis.getX();
                     matrixArray[9]   = (float)z_axis.getY();
                     matrixArray[10]  = (float)z_axis.getZ();
-                    matrixArray[11]  = (float)0.0f;
+                    matrixArray[11]  = 0.0f;
 
-                    matrixArray[12]  = (float)0.0f;
-                    matrixArray[13]  = (float)0.0f;
-                    matrixArray[14]  = (float)0.0f;
-                    matrixArray[15]  = (float)1.0f;
+                    matrixArray[12]  = 0.0f;
+                    matrixArray[13]  = 0.0f;
+                    matrixArray[14]  = 0.0f;
+                    matrixArray[15]  = 1.0f;
 
                     basis.setMatrix(matrixArray[0], matrixArray[1], matrixArray[2], matrixArray[3], matrixArray[4], matrixArray[5], matrixArray[6], matrixArray[7],
                                     matrixArray[8], matrixArray[9], matrixArray[10], matrixArray[11], matrixArray[12], matrixArray[13], matrixArray[14], matrixArray[15]);
@@ -1693,13 +1692,13 @@ namespace valrilix
                 {
                     // The shared filter is created lazily on the first resource. If creation
                     // returns an invalid ID, it is attempted again for each later resource.
-                    if(!m_assignedResousourcesFilterID.isValid())
+                    if(!m_assignedResourcesFilterID.isValid())
                     {
-                        m_assignedResousourcesFilterID = create3DFilterForUnassignedResource(document);
+                        m_assignedResourcesFilterID = create3DFilterForUnassignedResource(document);
                     }
-                    if (m_assignedResousourcesFilterID.isValid())
+                    if (m_assignedResourcesFilterID.isValid())
                     {
-                        AddResourceTo3DFilter(m_assignedResousourcesFilterID, false);
+                        AddResourceTo3DFilter(m_assignedResourcesFilterID, false);
                     }
 
                     geometryAdded = false;
@@ -1907,8 +1906,7 @@ namespace valrilix
                 {
                     if (task.IsGroup)
                     {
-                        Autodesk.Navisworks.Api.GroupItem group_task = task as Autodesk.Navisworks.Api.GroupItem;
-                        foreach (Autodesk.Navisworks.Api.SavedItem child_task in group_task.Children)
+                        foreach (Autodesk.Navisworks.Api.SavedItem child_task in task.Children)
                         {
                             if (child_task is Autodesk.Navisworks.Api.Timeliner.TimelinerTask)
                             {
